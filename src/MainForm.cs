@@ -123,25 +123,29 @@ namespace FlangeBox {
             dgv.Rows[e.RowIndex].ErrorText = e.Cancel ? "请输入数字" : "";
         }
 
-        private string SelectedDb() {
+        /// <summary>
+        /// 所选零件表旁的模板模型
+        /// </summary>
+        private string SelectedTemplate() {
             if (tree.SelectedNode == null || !tree.SelectedNode.Tag.ToString().EndsWith(".db"))
                 throw new Exception("请先选择零件表。");
-            return tree.SelectedNode.Tag.ToString();
+            return Path.ChangeExtension(tree.SelectedNode.Tag.ToString(), ".SLDPRT");
         }
 
-        private void OpenTemplate() {
-            string tempPath = Path.ChangeExtension(SelectedDb(), ".SLDPRT");
+        private string OpenTemplate() {
+            string tempPath = SelectedTemplate();
             if (!File.Exists(tempPath))
                 throw new Exception("未找到模板：" + tempPath);
             sw.ConnectSw();
             sw.OpenDoc(tempPath, "");
+            return tempPath;
         }
 
         /// <summary>
         /// 按所选规格生成零件并插入当前装配体
         /// </summary>
         internal void Generate() {
-            string dbPath = SelectedDb();
+            string tempPath = SelectedTemplate();
             string partName = tree.SelectedNode.Text;
             List<Parameter> listParam = service.GetParameterInfo(dgv);
             string configName = dgv.SelectedRows[0].Cells[0].Value.ToString();
@@ -153,7 +157,7 @@ namespace FlangeBox {
             List<Property> listProp = new List<Property> {
                 new Property { Name = "名称", Type = text, Value = partName },
                 new Property { Name = "规格", Type = text, Value = configName } };
-            sw.CreateModel(Path.ChangeExtension(dbPath, ".SLDPRT"), fileName, configName, listParam, listProp, configPropBox.Checked);
+            sw.CreateModel(tempPath, fileName, configName, listParam, listProp, configPropBox.Checked);
             if (!sw.ModelIsTrue())
                 throw new Exception("模型有错误：" + fileName);
             string modelPath = Path.Combine(workDir, fileName + ".SLDPRT");
@@ -164,9 +168,9 @@ namespace FlangeBox {
         }
 
         internal void SavePreview() {
-            OpenTemplate();
+            string tempPath = OpenTemplate();
             sw.WhiteBackground();
-            sw.SaveAsImage(Path.Combine(Path.GetDirectoryName(SelectedDb()), "image.png"), 160, 160);
+            sw.SaveAsImage(Path.Combine(Path.GetDirectoryName(tempPath), "image.png"), 160, 160);
             sw.CloseDoc();
             ShowButtons(tree.SelectedNode.Parent.Nodes.Cast<TreeNode>());
         }
@@ -194,10 +198,10 @@ namespace FlangeBox {
         }
 
         internal void SaveTemplate() {
-            string dbPath = SelectedDb();
+            string tempPath = SelectedTemplate();
             sw.ConnectSw();
             sw.DeleteDesignTableAndConfig();
-            sw.SaveAs(Path.ChangeExtension(dbPath, ".SLDPRT"));
+            sw.SaveAs(tempPath);
             status.Text = "已生成模板。";
         }
 

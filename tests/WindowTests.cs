@@ -41,17 +41,18 @@ namespace FlangeBox.Tests
             Form.Show();
             Form.tree.SelectedNode = Db;
             DataGridView dgv = Form.dgv;
-            dgv.CurrentCell = dgv[1, 0];
-            dgv.BeginEdit(true);
-            dgv.EditingControl.Text = "abc";
-            dgv.CurrentCell = dgv[2, 0];
+            void Edit(int column, string text, int next)
+            {
+                dgv.CurrentCell = dgv[column, 0];
+                dgv.BeginEdit(true);
+                dgv.EditingControl.Text = text;
+                dgv.CurrentCell = dgv[next, 0];
+            }
+            Edit(1, "abc", 2);
             Assert.Equal(1, dgv.CurrentCell.ColumnIndex);
             Assert.Equal("请输入数字", dgv.Rows[0].ErrorText);
-            dgv.EditingControl.Text = "";
-            dgv.CurrentCell = dgv[4, 0];
-            dgv.BeginEdit(true);
-            dgv.EditingControl.Text = "S";
-            dgv.CurrentCell = dgv[0, 0];
+            Edit(1, "", 4);
+            Edit(4, "S", 0);
             Assert.Equal(0, dgv.CurrentCell.ColumnIndex);
             Assert.Equal("", dgv.Rows[0].ErrorText);
             Assert.Equal("S", dgv[4, 0].Value);
