@@ -41,12 +41,14 @@ namespace FlangeBox {
             if (File.Exists(imagePath))
             {
                 FileStream fileStream = new FileStream(imagePath, FileMode.Open, FileAccess.Read);
-                Image image = Image.FromStream(fileStream);
+                //复制一份，关闭文件流后图片仍可绘制
+                Image image;
+                using (Image source = Image.FromStream(fileStream)) image = new Bitmap(source);
                 fileStream.Close();
                 button.Image = image;
-                button.Text = node.Text;
-                button.Tag = node.Tag;
             }
+            button.Text = node.Text;
+            button.Tag = node.Tag;
             button.UseVisualStyleBackColor = true;
             button.MouseDown += click;
             button.MouseMove += new MouseEventHandler(Button_MouseMove);

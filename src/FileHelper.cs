@@ -1,5 +1,7 @@
 namespace FlangeBox {
+    using System;
     using System.IO;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Security.Cryptography;
     using System.Text;
@@ -98,7 +100,7 @@ namespace FlangeBox {
         /// </summary>
         public static string ReadTxt(string path)
         {
-            FileStream fs = new FileStream(path, FileMode.Open);
+            FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
             StreamReader sr = new StreamReader(fs, Encoding.Default);
             string txt = sr.ReadToEnd();
             sr.Close();
@@ -112,10 +114,11 @@ namespace FlangeBox {
         /// </summary>
         public static void Serialize<T>(string path, T obj)
         {
-            FileStream fileStream = new FileStream(path, FileMode.Create);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
-            binaryFormatter.Serialize(fileStream, obj);
-            fileStream.Close();
+            using (FileStream fileStream = new FileStream(path, FileMode.Create)) {
+                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Serialize(fileStream, obj);
+                fileStream.Close();
+            }
         }
 
         /// <summary>
@@ -123,11 +126,13 @@ namespace FlangeBox {
         /// </summary>
         public static T DeSerialize<T>(string path)
         {
-            FileStream fileStream = new FileStream(path, FileMode.Open);
-            BinaryFormatter binaryFormatter = new BinaryFormatter();
-            T obj = (T)binaryFormatter.Deserialize(fileStream);
-            fileStream.Close();
-            return obj;
+            using (FileStream fileStream = new FileStream(path, FileMode.Open)) {
+                BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new TypeBinder<T>();
+                T obj = (T)binaryFormatter.Deserialize(fileStream);
+                fileStream.Close();
+                return obj;
+            }
         }
 
         public static void Serialize2<T>(string path, T obj) {
@@ -172,11 +177,26 @@ namespace FlangeBox {
 
                 CryptoStream cs = new CryptoStream(fs, des.CreateDecryptor(), CryptoStreamMode.Read);
                 BinaryFormatter bFormat = new BinaryFormatter();
+                bFormat.Binder = new TypeBinder<T>();
                 obj = (T)bFormat.Deserialize(cs);//直接从流里面读取数据并格式化成相应对象                    
                 cs.Close();
                 fs.Close();
             }
             return obj;
+        }
+
+        /// <summary>
+        /// 反序列化只还原 T 及其序列化所带的 Version，文件中的其他类型一律拒绝
+        /// </summary>
+        private class TypeBinder<T> : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in new[] { typeof(T), typeof(Version) }) {
+                    if (type.FullName == typeName) return type;
+                }
+                throw new SerializationException("文件中有不允许的类型：" + typeName);
+            }
         }
         #endregion
     }

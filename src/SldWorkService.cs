@@ -22,10 +22,12 @@ namespace FlangeBox
         public void ConnectSw()
         {
             #region//注释
+            bool searched = false;
             while (true)
             {
                 if (swApp == null)
                 {
+                    searched = true;
                     Process[] swProcesses = null;
 
                     // Checks for a running process at most twice. Cancel stops waiting, but the
@@ -130,12 +132,15 @@ namespace FlangeBox
                 try
                 {
                     // Setting Visible is the first real call on the proxy. If it throws, the
-                    // instance is discarded and the loop starts the whole search again.
+                    // instance is discarded. An instance kept from an earlier call leads to one new
+                    // search; one found by this call's search ends the method with swApp null, as
+                    // the search would only find it again.
                     swApp.Visible = true;
                 }
                 catch (Exception)
                 {
                     swApp = null;
+                    if (searched) break;
                     continue;
                 }
                 break;
@@ -280,10 +285,11 @@ namespace FlangeBox
                 swDoc = (ModelDoc2)swApp.ActiveDoc;
                 DesignTable swDesignTable = swDoc.GetDesignTable();
                 // The table is opened for editing before SaveAsExcelFile is called. Any failure,
-                // including a model with no design table, is rethrown with the listed likely
-                // causes.
+                // including a model with no design table and a file that was not saved, is
+                // rethrown with the listed likely causes.
                 swDesignTable.EditTable();
                 bool possible = swDesignTable.SaveAsExcelFile(excelPath);
+                if (!possible) throw new Exception("未能保存Excel文件");
             }
             catch (Exception e)
             {

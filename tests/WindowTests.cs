@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
 
@@ -23,6 +25,8 @@ namespace FlangeBox.Tests
             Assert.Same(Db, Form.tree.SelectedNode);
             Assert.Equal(3, Form.dgv.RowCount);
             Assert.Equal("DN80", Form.dgv[0, 1].Value);
+            FileHelper.Serialize2(Db.Tag.ToString(), new List<string> { "DN80" });
+            Assert.Throws<SerializationException>(() => FileHelper.DeSerialize2<DataTable>(Db.Tag.ToString()));
         }
 
         [Fact]
@@ -76,8 +80,8 @@ namespace FlangeBox.Tests
             File.Delete(Path.Combine(Dir, "Data", "01_Flange", "image.png"));
             createControl.NewButton(panel, new Point(), new Size(10, 10), Db, null);
             Button[] buttons = panel.Controls.Cast<Button>().ToArray();
-            Assert.Equal(new object[] { Folder.Tag, Db.Tag, null }, buttons.Select(b => b.Tag));
-            Assert.Equal(new[] { "Flange", "Flange", "" }, buttons.Select(b => b.Text));
+            Assert.Equal(new object[] { Folder.Tag, Db.Tag, Db.Tag }, buttons.Select(b => b.Tag));
+            Assert.Equal(new[] { "Flange", "Flange", "Flange" }, buttons.Select(b => b.Text));
             Assert.Equal(new[] { true, true, false }, buttons.Select(b => b.Image != null));
         }
 
