@@ -158,7 +158,7 @@ namespace FlangeBox {
                 new Property { Name = "名称", Type = text, Value = partName },
                 new Property { Name = "规格", Type = text, Value = configName } };
             sw.CreateModel(tempPath, fileName, configName, listParam, listProp, configPropBox.Checked);
-            if (!sw.ModelIsTrue())
+            if (!sw.ModelHasNoErrors())
                 throw new Exception("模型有错误：" + fileName);
             string modelPath = Path.Combine(workDir, fileName + ".SLDPRT");
             sw.SaveAs(modelPath);

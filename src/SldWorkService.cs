@@ -98,16 +98,13 @@ namespace FlangeBox
 
                     if (swApp == null)
                     {
-                        if (swApp == null)
+                        try
                         {
-                            try
-                            {
-                                swApp = (SldWorks)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B4875E89-91F6-4124-BB63-2539727E98FA")));
-                            }
-                            catch (Exception)
-                            {
+                            swApp = (SldWorks)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B4875E89-91F6-4124-BB63-2539727E98FA")));
+                        }
+                        catch (Exception)
+                        {
 
-                            }
                         }
                     }
 
@@ -185,18 +182,13 @@ namespace FlangeBox
         {
             AssemblyDoc swAssemblyDoc = (AssemblyDoc)swDoc;
 
-            dynamic boxPoint;
-            double xPos = default(double);
-            double yPos = default(double);
-            double zPos = default(double);
-
-            boxPoint = swAssemblyDoc.GetBox(2);
+            dynamic boxPoint = swAssemblyDoc.GetBox(2);
 
             // Worked example: a box of (-0.1,-0.1,-0.1, 0.2,0.4,0.1) gives a position of (0.25,
             // 0.2, -0.125).
-            xPos = boxPoint[3] * 1.25;
-            yPos = boxPoint[4] * 0.5;
-            zPos = boxPoint[2] * 1.25;
+            double xPos = boxPoint[3] * 1.25;
+            double yPos = boxPoint[4] * 0.5;
+            double zPos = boxPoint[2] * 1.25;
 
             swAssemblyDoc.AddComponent(fileName, xPos, yPos, zPos);
         }
@@ -228,7 +220,7 @@ namespace FlangeBox
                 throw new Exception("您当前打开的不是装配体模型。");
             }
         }
-        //Creat New Doc, but not open
+        //Create New Doc, but not open
         public void NewDocument(string tempPath, string title)
         {
             swDoc = (ModelDoc2)swApp.NewDocument(tempPath, 0, 0, 0);
@@ -288,8 +280,8 @@ namespace FlangeBox
                 // including a model with no design table and a file that was not saved, is
                 // rethrown with the listed likely causes.
                 swDesignTable.EditTable();
-                bool possible = swDesignTable.SaveAsExcelFile(excelPath);
-                if (!possible) throw new Exception("未能保存Excel文件");
+                bool saved = swDesignTable.SaveAsExcelFile(excelPath);
+                if (!saved) throw new Exception("未能保存Excel文件");
             }
             catch (Exception e)
             {
@@ -330,7 +322,7 @@ namespace FlangeBox
 
         }
         //Set parameters of model
-        public void SetParameter(Models.Parameter param)
+        public void SetParameter(Parameter param)
         {
             Dimension dim;
             if (param.Name[0] == '$')
@@ -418,7 +410,7 @@ namespace FlangeBox
                     {
                         lValue = lValue / 1000;
                     }
-                    int lset = dim.SetSystemValue2(lValue, 1);
+                    dim.SetSystemValue2(lValue, 1);
 
                 }
             }
@@ -490,8 +482,8 @@ namespace FlangeBox
                     throw new Exception("不存在尺寸参数：" + dimName);
             }
         }
-        //Determine whether a model exit false
-        public Boolean ModelIsTrue()
+        //Determine whether no feature of the model has an error
+        public Boolean ModelHasNoErrors()
         {
             swDoc = (ModelDoc2)swApp.ActiveDoc;
             int featureNum = swDoc.GetFeatureCount();
@@ -499,15 +491,15 @@ namespace FlangeBox
             {
                 // Walks every feature from the end of the tree and returns false at the first one
                 // with a non-zero error code.
-                Feature Feature = (Feature)swDoc.FeatureByPositionReverse(i);
-                if (Feature.GetErrorCode() != 0)
+                Feature feature = (Feature)swDoc.FeatureByPositionReverse(i);
+                if (feature.GetErrorCode() != 0)
                 {
                     return false;
                 }
             }
             return true;
         }
-        //add model property into ActivConfig
+        //add model property into active config
         public void AddCusProp(Property prop)
         {
             swDoc = (ModelDoc2)swApp.ActiveDoc;
@@ -515,13 +507,13 @@ namespace FlangeBox
             CustomPropertyManager lCustomPropertyManager = lconfig.CustomPropertyManager;
             // A null value is stored as an empty string. The property goes on the active
             // configuration, whereas AddCustomInfo puts it on the document itself.
-            lCustomPropertyManager.Add2(prop.Name, prop.Type, (object)prop.Value == null ? string.Empty : prop.Value.ToString());
+            lCustomPropertyManager.Add2(prop.Name, prop.Type, prop.Value ?? string.Empty);
         }
         //add model property to nothing config
         public void AddCustomInfo(Property prop)
         {
             swDoc = (ModelDoc2)swApp.ActiveDoc;
-            swDoc.AddCustomInfo2(prop.Name, prop.Type, ((object)prop.Value == null ? string.Empty : prop.Value.ToString()));
+            swDoc.AddCustomInfo2(prop.Name, prop.Type, prop.Value ?? string.Empty);
         }
 
     }

@@ -148,7 +148,7 @@ namespace FlangeBox.Tests
             Service.SetUserPreference((swUserPreferenceStringValue_e)7, Dir);
             Assert.Equal("M", ((SwDocument)App.ActiveDoc).GetTitle());
             Assert.Equal(Dir, App.Preferences[7]);
-            Assert.False(Service.ModelIsTrue());
+            Assert.False(Service.ModelHasNoErrors());
         }
     }
 }
