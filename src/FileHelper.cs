@@ -9,7 +9,7 @@ namespace FlangeBox {
 
     public static class FileHelper {
         private static string abcStr = "buvcfgahopqidejwxrstyklmnz";
-        #region 图片
+        #region 对话框
         /// <summary>
         /// 选择文件
         /// </summary>
@@ -21,8 +21,7 @@ namespace FlangeBox {
             ofd.Filter = fileType;
             if (ofd.ShowDialog() == DialogResult.OK)
             {
-                string fileName = ofd.FileName;
-                return fileName;
+                return ofd.FileName;
             }
             return null;
         }
@@ -33,10 +32,9 @@ namespace FlangeBox {
             ofd.Multiselect = true;
             ofd.Title = "请选择文件";
             ofd.Filter = fileType;
-            if (ofd.ShowDialog(   ) == DialogResult.OK)
+            if (ofd.ShowDialog() == DialogResult.OK)
             {
-                string[] fileNames = ofd.FileNames;
-                return fileNames;
+                return ofd.FileNames;
             }
             return null;
         }
@@ -44,7 +42,7 @@ namespace FlangeBox {
         /// <summary>  
         /// 打开文件夹对话框  
         /// </summary>
-        public static string OpenfolderDialog()
+        public static string OpenFolderDialog()
         {
             FolderBrowserDialog folder = new FolderBrowserDialog();
             folder.Description = "请选择文件夹";
@@ -52,7 +50,7 @@ namespace FlangeBox {
             else return folder.SelectedPath;
         }
 
-        public static string OpenfolderDialog(string dir)
+        public static string OpenFolderDialog(string dir)
         {
             FolderBrowserDialog folder = new FolderBrowserDialog();
             folder.Description = "请选择文件夹";

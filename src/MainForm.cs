@@ -69,7 +69,7 @@ namespace FlangeBox {
         }
 
         private void OpenFolder_Click(object sender, EventArgs e) {
-            string dir = FileHelper.OpenfolderDialog(dataDir);
+            string dir = FileHelper.OpenFolderDialog(dataDir);
             if (dir != null) {
                 dataDir = dir;
                 LoadTree();
