@@ -67,17 +67,17 @@ namespace FlangeBox {
         }
 
         public static ContextMenuStrip NewContextMenuStrip(List<string> text, List<EventHandler> click) {
-            ContextMenuStrip helpMenu = new System.Windows.Forms.ContextMenuStrip();
-            helpMenu.Size = new System.Drawing.Size(153, 48);
+            ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Size = new Size(153, 48);
             for (int i = 0; i < text.Count; i++) {
-                ToolStripMenuItem helpItem = new ToolStripMenuItem();
-                helpMenu.Items.AddRange(new ToolStripItem[] { helpItem });
-                helpItem.Name = text[i] + "ToolStripMenuItem";
-                helpItem.Size = new System.Drawing.Size(152, 22);
-                helpItem.Text = text[i];
-                helpItem.Click += new System.EventHandler(click[i]);
+                ToolStripMenuItem item = new ToolStripMenuItem();
+                menu.Items.AddRange(new ToolStripItem[] { item });
+                item.Name = text[i] + "ToolStripMenuItem";
+                item.Size = new Size(152, 22);
+                item.Text = text[i];
+                item.Click += click[i];
             }
-            return helpMenu;
+            return menu;
         }
     }
 }
