@@ -22,18 +22,18 @@ namespace FlangeBox {
         /// </summary>
         public void GetRetrievedDir(List<DirectoryInfo> listDir, DirectoryInfo startDir, string keyword)
         {
-            foreach (var direction in startDir.GetDirectories())
+            foreach (var directory in startDir.GetDirectories())
             {
-                if (direction.Name.Contains(keyword))
-                    listDir.Add(direction);
-                GetRetrievedDir(listDir, direction, keyword);
+                if (directory.Name.Contains(keyword))
+                    listDir.Add(directory);
+                GetRetrievedDir(listDir, directory, keyword);
             }
         }
 
-            /// <summary>
-            /// 加载数据文件至treeview
-            /// </summary>
-            public void LoadDirAndFile(TreeNode node, DirectoryInfo dataDir)
+        /// <summary>
+        /// 加载数据文件至treeview
+        /// </summary>
+        public void LoadDirAndFile(TreeNode node, DirectoryInfo dataDir)
         {
             //遍历第一级的子文件夹
             foreach (DirectoryInfo dir in dataDir.GetDirectories())
